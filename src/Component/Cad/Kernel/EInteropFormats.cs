@@ -1,0 +1,8 @@
+namespace Selmevex.Core.Component.Cad.Kernel.Formats
+{
+	public enum EInteropFormats
+	{
+		kInterChange,
+		kJT
+	}
+}
