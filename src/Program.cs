@@ -161,7 +161,7 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 
 		#region ExportDocument
 
-		private static IOutputArgs ExportDocument( ExportOptions exoprtOptions, ICadDocument owningCadDocument, ICadDocument tempCadDocument, ProgressTracker exportProgressTracker )
+		private static IOutputArgs ExportDocument( ExportOptions exportOptions, ICadDocument owningCadDocument, ICadDocument tempCadDocument, ProgressTracker exportProgressTracker )
 		{
 			// Check for JT format otherwise return fail.
 			if( formatArg != EInteropFormats.kJT )
@@ -177,7 +177,7 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 				ICadAssemblyOccurrence fromCadAssemblyOccurrence = tempCadDocument.GetProduct().RootOccurrence;
 				owningCadDocument.AppendOccurrencesToProduct( fromCadAssemblyOccurrence );
 
-				return jtFormat.WriteDocumentSameProcess(fileArg, owningCadDocument, tempCadDocument, exoprtOptions, exportProgressTracker);
+				return jtFormat.WriteDocumentSameProcess(fileArg, owningCadDocument, tempCadDocument, exportOptions, exportProgressTracker);
 			}
 		}
 
@@ -220,8 +220,8 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 			LoggingDocument.Instance.SetPreferences( prefs );
 			LoggingDocument.Instance.SetApplicationType( LoggingApplicationType.kRemoteTranslation );
 
-			IEventLogConnector eventLogConector = (IEventLogConnector)new CoreEventLogConnector();
-			LoggingDocument.Instance.SetEventLogConnector( eventLogConector );
+			IEventLogConnector eventLogConnector = (IEventLogConnector)new CoreEventLogConnector();
+			LoggingDocument.Instance.SetEventLogConnector( eventLogConnector );
 
 			IDataConnector fileConnector = (IDataConnector)new CoreFileConnector();
 			LoggingDocument.Instance.SetFileLogConnector( fileConnector );
@@ -269,23 +269,23 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 				ImportOptions importOptions = svc.GetImportOptions(formatArg);
 
 				//and get the cad document					
-				ICadDocument documentToConsumePartDataCls = (ICadDocument)RemotingServices.Connect(typeof(CadDocument), appServiceUri + "/ImportCadDocument.rem");
+				ICadDocument hostCadDocument = (ICadDocument)RemotingServices.Connect(typeof(CadDocument), appServiceUri + "/ImportCadDocument.rem");
 
 				//check that they are the correct objects
-				if( !RemotingServices.IsTransparentProxy( documentToConsumePartDataCls ) )
+				if( !RemotingServices.IsTransparentProxy( hostCadDocument ) )
 				{
 					throw new System.ApplicationException( "Could not get a valid proxy in remote translation process." );
 				}
 
 				//create a temporary cad file
-				ICadDocument tempDocument = GetCadDocument( documentToConsumePartDataCls.HighestAllocatedId );
+				ICadDocument tempDocument = GetCadDocument( hostCadDocument.HighestAllocatedId );
 
 				//translate
 				IOutputArgs outputArgs = ImportDocument( importOptions, ref tempDocument );
 
 				//return the output args and the temporary cad document
 				svc.SetTranslationResult( outputArgs );
-				ImportDone( documentToConsumePartDataCls, tempDocument );
+				ImportDone( hostCadDocument, tempDocument );
 
 				// If any earlier step throws, this line is not reached, so the host keeps this pid
 				// registered. Only the channel is cleaned up in the finally block.
@@ -329,8 +329,8 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 			ExportOptions exportOptions = svc.GetExportOptions();
 
 			//get the cad document					
-			ICadDocument documentToConsumePartDataCls = (ICadDocument)System.Runtime.Remoting.RemotingServices.Connect(typeof(CadDocument), appServiceUri + "/ExportCadDocument.rem");
-			if( !System.Runtime.Remoting.RemotingServices.IsTransparentProxy( documentToConsumePartDataCls ) )
+			ICadDocument hostCadDocument = (ICadDocument)System.Runtime.Remoting.RemotingServices.Connect(typeof(CadDocument), appServiceUri + "/ExportCadDocument.rem");
+			if( !System.Runtime.Remoting.RemotingServices.IsTransparentProxy( hostCadDocument ) )
 			{
 				throw new System.ApplicationException( "Could not get a valid proxy in remote translation process." );
 			}
@@ -343,17 +343,17 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 			}
 
 			//create a temporary cad file
-			ICadDocument tempDocument = GetCadDocument( documentToConsumePartDataCls.HighestAllocatedId );
+			ICadDocument tempDocument = GetCadDocument( hostCadDocument.HighestAllocatedId );
 			// The host's root assembly and views are copied into the temporary document before
 			// writing. ExportDocument then appends the host's occurrences to this temporary
 			// document and writes it.
-			ExportDone( tempDocument, documentToConsumePartDataCls );
+			ExportDone( tempDocument, hostCadDocument );
 
 			//translate
-			IOutputArgs outputArgs = ExportDocument( exportOptions, tempDocument, documentToConsumePartDataCls, exportProgressTracker );
+			IOutputArgs outputArgs = ExportDocument( exportOptions, tempDocument, hostCadDocument, exportProgressTracker );
 			// Temporary data is handed back to the host only after the write. If ExportDocument
 			// throws, this step is skipped.
-			documentToConsumePartDataCls.ShelveTemporaryData( tempDocument.UnshelveTemporaryData() );
+			hostCadDocument.ShelveTemporaryData( tempDocument.UnshelveTemporaryData() );
 
 			//return the output args and the temporary cad document
 			svc.SetTranslationResult( outputArgs );
