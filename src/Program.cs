@@ -119,7 +119,7 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 
 		private static IOutputArgs ImportDocument( string inputFileName, ImportOptions importOptions, ref ICadDocument cadDocument )
 		{
-			IJtFileFormat jtFormat = ((ISelmevexFormatProvider)CoreToolkitFactory.Instance).GetFormat(EFactoryTypes.kJtFileFormat) as IJtFileFormat;
+			IJtFileFormat jtFormat = CoreToolkitFactory.Instance.GetFormat(EFactoryTypes.kJtFileFormat) as IJtFileFormat;
 			if( jtFormat == null )
 				return CoreOutputArgs.Fail( "JT format not found" );
 
@@ -170,12 +170,11 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 			}
 			else
 			{
-				IJtFileFormat jtFormat = ((ISelmevexFormatProvider)CoreToolkitFactory.Instance).GetFormat(EFactoryTypes.kJtFileFormat) as IJtFileFormat;
+				IJtFileFormat jtFormat = CoreToolkitFactory.Instance.GetFormat(EFactoryTypes.kJtFileFormat) as IJtFileFormat;
 				if( jtFormat == null )
 					return CoreOutputArgs.Fail( "JT format not found." );
 
-				ICadAssemblyOccurrence fromCadAssemblyOccurrence = tempCadDocument.GetProduct().RootOccurrence;
-				owningCadDocument.AppendOccurrencesToProduct( fromCadAssemblyOccurrence );
+				owningCadDocument.AppendOccurrencesToProduct( tempCadDocument.GetProduct().RootOccurrence );
 
 				return jtFormat.WriteDocumentSameProcess(fileArg, owningCadDocument, tempCadDocument, exportOptions, exportProgressTracker);
 			}
@@ -216,18 +215,14 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 
 		private static void PerformLogSetup()
 		{
-			IPreferences prefs = PreferencesUtility.Instance.GetPreferences();
-			LoggingDocument.Instance.SetPreferences( prefs );
+			LoggingDocument.Instance.SetPreferences( PreferencesUtility.Instance.GetPreferences() );
 			LoggingDocument.Instance.SetApplicationType( LoggingApplicationType.kRemoteTranslation );
 
-			IEventLogConnector eventLogConnector = (IEventLogConnector)new CoreEventLogConnector();
-			LoggingDocument.Instance.SetEventLogConnector( eventLogConnector );
+			LoggingDocument.Instance.SetEventLogConnector( new CoreEventLogConnector() );
 
-			IDataConnector fileConnector = (IDataConnector)new CoreFileConnector();
-			LoggingDocument.Instance.SetFileLogConnector( fileConnector );
+			LoggingDocument.Instance.SetFileLogConnector( new CoreFileConnector() );
 
-			IFormat logEntryFormat = (IFormat)new CoreLogEntryFormat();
-			LoggingDocument.Instance.SetLogEntryFormat( logEntryFormat );
+			LoggingDocument.Instance.SetLogEntryFormat( new CoreLogEntryFormat() );
 		}
 
 		#endregion
@@ -261,8 +256,7 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 
 				//register channel with channel services
 				ChannelServices.RegisterChannel( channel, false );
-				int pid = Process.GetCurrentProcess().Id;
-				svc.AddProcessId( pid );
+				svc.AddProcessId( Process.GetCurrentProcess().Id );
 
 
 				//get import options 
@@ -323,8 +317,7 @@ namespace Selmevex.Core.Component.Cad.Implementation.Formats
 			{
 				throw new System.ApplicationException( "Could not get a valid proxy in remote translation process." );
 			}
-			int pid = Process.GetCurrentProcess().Id;
-			svc.AddProcessId( pid );
+			svc.AddProcessId( Process.GetCurrentProcess().Id );
 			//get export options 
 			ExportOptions exportOptions = svc.GetExportOptions();
 
